@@ -77,7 +77,10 @@ namespace BooUpdater.Example
 			return node;
 		}
 
-		private class Configuration : IConfigurationProvider
+		/// <summary>
+		/// Renames Engine.Timer to Engine.Clock and rewrites Engine.Thing.AddComponent(string).
+		/// </summary>
+		public class Configuration : IConfigurationProvider
 		{
 			public IEnumerable<TypeReferenceUpdateConfig> TypesToReplace
 			{

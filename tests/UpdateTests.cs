@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using APIUpdater.Framework.Configuration;
-using APIUpdater.Framework.Util;
 using Boo.Lang.Compiler.Ast;
 using Boo.Lang.Compiler.TypeSystem;
 using Boo.Lang.Compiler.TypeSystem.Internal;
@@ -91,7 +89,7 @@ namespace BooUpdater.Tests
 
 		private static string Update(string script, params TypeDefinition[] types)
 		{
-			var updater = new BooUpdater(new Configuration(), 4, new[] { typeof(Thing).Assembly });
+			var updater = new BooUpdater(new Example.Program.Configuration(), 4, new[] { typeof(Thing).Assembly });
 			return updater.Update(Unit(null, types), new Dictionary<string, string> { { File, script } })[File];
 		}
 
@@ -119,19 +117,6 @@ namespace BooUpdater.Tests
 			node.LexicalInfo = new LexicalInfo(File, line, column);
 			node.EndSourceLocation = new SourceLocation(line, endColumn);
 			return node;
-		}
-
-		private class Configuration : IConfigurationProvider
-		{
-			public IEnumerable<TypeReferenceUpdateConfig> TypesToReplace
-			{
-				get { return new[] { new TypeReferenceUpdateConfig(Utils.MemberReferenceSpecFor("Engine", "Timer", null), Utils.MemberReferenceSpecFor("Engine", "Clock", null)) }; }
-			}
-
-			public IEnumerable<StringBasedMethodReplacerConfig> StringBasedMethodsToReplace
-			{
-				get { return new[] { new StringBasedMethodReplacerConfig(new MemberReferenceSpec(null, "Engine", "Thing", "AddComponent", null, new[] { "System.String" }, true)) }; }
-			}
 		}
 	}
 }
