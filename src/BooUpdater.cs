@@ -56,10 +56,12 @@ namespace BooUpdater
 	{
 		private readonly IDictionary<string, BooDocument> documents;
 		private readonly string separator = new BooBasedLanguageTraits().VarDeclarationSeparator;
+		private readonly Regex separatorFollowsName;
 
 		public ScriptAnnotator(BooUpdateContext context, IDictionary<string, BooDocument> documents) : base(context)
 		{
 			this.documents = documents;
+			separatorFollowsName = new Regex(@"\G[ \t]+" + Regex.Escape(separator) + @"[ \t]");
 		}
 
 		/// <summary>
@@ -73,8 +75,7 @@ namespace BooUpdater
 				return;
 
 			var nameEnd = node.LexicalInfo.OffsetedBy(0, node.Name.Length);
-			var separatorFollows = new Regex(@"\G[ \t]+" + Regex.Escape(separator) + @"[ \t]");
-			if (!separatorFollows.IsMatch(document.Text, document.GetOffset(nameEnd.Line, nameEnd.Column)))
+			if (!separatorFollowsName.IsMatch(document.Text, document.GetOffset(nameEnd.Line, nameEnd.Column)))
 				return;
 
 			var typeStart = document.TokenSourceLocationFollowing(nameEnd, separator).AsLexicalInfo(node.LexicalInfo.FileName);
