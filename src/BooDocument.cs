@@ -46,11 +46,14 @@ namespace BooUpdater
 
 		public SourceLocation FindNext(LexicalInfo start, char c)
 		{
-			// The search includes the start character itself.
-			return ConvertPositionFormat
+			// The search includes the start character itself; (-1, -1) signals the character was not
+			// found before the end of the text.
+			bool found = false;
+			var location = ConvertPositionFormat
 				(start.Line, start.Column, GetOffset(start.Line, start.Column),
-				 (e, __, ___, candidate) => c == candidate,
+				 (e, __, ___, candidate) => found = c == candidate,
 				 (line, column, offset) => new LexicalInfo(start.FileName, line, column));
+			return found ? location : new SourceLocation(-1, -1);
 		}
 
 		public SourceLocation FindPrevious(LexicalInfo start, char c)
@@ -58,19 +61,15 @@ namespace BooUpdater
 			int offset = GetOffset(start.Line, start.Column),
 				line = start.Line, column = start.Column;
 			char candidate;			
-			// Walks backwards one character at a time; after a newline or tab the column cannot be
+			// Walks backwards one character at a time; at a line end or tab the column cannot be
 			// derived by decrementing, so line and column are recomputed from the start of the
 			// text.
 			while (offset >= 0 && (candidate = _text[offset]) != c)
 			{
 				offset--;
-				// '\r' takes no column, so only the offset moves.
-				if (candidate == '\r')
-					continue;
-
 				column--;
 
-				if (candidate == '\n' || candidate == '\t')
+				if (offset >= 0 && (_text[offset] == '\n' || _text[offset] == '\r' || _text[offset] == '\t'))
 				{
 					var src = OffsetToSourceLocation(offset);
 					column = src.Column;
@@ -162,7 +161,7 @@ namespace BooUpdater
 				{
 					column++;
 					if (c == '\t')
-						for (; column%_tabSize != 1; column++){}
+						for (; (column - 1)%_tabSize != 0; column++){}
 				}
 			}
 

@@ -163,10 +163,10 @@ namespace BooUpdater
 				if (methodDecl.ReturnType.Entity is Error) //Bail out
 					return new MemberReferenceSpec(null, null, null, null, null, null, false);
 
-				// External types give their reflection name, internal ones their definition name;
+				// External types give their reflection name, internal ones their entity's full name;
 				// both use '.' for nested types.
 				Func<IEntity, string> fullNameExtractor =
-					e => ((e is ExternalType) ? ((ExternalType)e).ActualType.FullName : ((TypeDefinition)e).FullName).NormalizeInnerClassName();
+					e => ((e is ExternalType) ? ((ExternalType)e).ActualType.FullName : e.FullName).NormalizeInnerClassName();
 				
 				// Internal methods carry an empty namespace rather than null.
 				return new MemberReferenceSpec(null, "", methodDecl.DeclaringType.Name.NormalizeInnerClassName(),

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using APIUpdater.Framework.Configuration;
 using APIUpdater.Framework.Core.Replacements;
@@ -27,6 +28,15 @@ namespace BooUpdater.Tests
 			Assert.Equal(new[] { 1, 5 }, new[] { b.Line, b.Column });
 			Assert.Null(document.EndSourceLocationFor(new LexicalInfo(UpdateTests.File, 1, 5), "c"));
 			Assert.Equal(-1, document.FindPrevious(new LexicalInfo(UpdateTests.File, 3, 1), 'x').Line);
+			Func<int, int, char, int[]> previous = (line, column, c) =>
+			{
+				var found = document.FindPrevious(new LexicalInfo(UpdateTests.File, line, column), c);
+				return new[] { found.Line, found.Column };
+			};
+			Assert.Equal(new[] { 1, 5 }, previous(2, 1, 'b'));
+			Assert.Equal(new[] { 2, 1 }, previous(3, 1, 'c'));
+			Assert.Equal(new[] { 1, 2 }, previous(1, 5, '\t'));
+			Assert.Equal(2, new BooDocument("a\tb", 1).GetOffset(1, 3));
 		}
 
 		[Fact]
