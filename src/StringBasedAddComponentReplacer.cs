@@ -59,7 +59,7 @@ namespace BooUpdater
 
             // Only a bare constructor invocation that is itself the root and shares the target's
             // position counts here; it gets "this"/"self" instead of a moved receiver.
-            var isCtorInvocation = receiver.NodeType == NodeType.ConstructorInvocationExpression && (object) receiver == (object) root &&
+            var isCtorInvocation = receiver.NodeType == NodeType.ConstructorInvocationExpression && receiver == root &&
                                    receiver.LexicalInfo == node.Target.LexicalInfo;
 
             UpdateCollector.Insert(root.SourcePosition(), ScriptUpdatingConstants.RuntimeHelperClass.FullName + (isCtorInvocation ? "." : ""), root.LexicalInfo);
@@ -73,8 +73,8 @@ namespace BooUpdater
             {
                 // Width in columns from the root's start to the receiver's end; this assumes the
                 // receiver sits on one line.
-                var sourceText = receiver.EndSourceLocation.Column - root.LexicalInfo.Column;
-                UpdateCollector.Move(root.LexicalInfo.SourceRangeWithLength(sourceText), arg0.SourcePosition(), arg0.LexicalInfo);
+                var sourceLength = receiver.EndSourceLocation.Column - root.LexicalInfo.Column;
+                UpdateCollector.Move(root.LexicalInfo.SourceRangeWithLength(sourceLength), arg0.SourcePosition(), arg0.LexicalInfo);
             }
             // Inserted at the same position as the earlier receiver insertion, so it lands after
             // the moved receiver and before the original argument.
@@ -97,8 +97,8 @@ namespace BooUpdater
             string methodName = config.Source.MemberName;
             // Replaces everything from the target's start to the call's end, including the old
             // string argument, with the generic call and empty parentheses.
-            var sourceText = node.EndSourceLocation.Column - node.Target.LexicalInfo.Column;
-            UpdateCollector.Replace(node.Target.LexicalInfo.SourceRangeWithLength(sourceText),
+            var sourceLength = node.EndSourceLocation.Column - node.Target.LexicalInfo.Column;
+            UpdateCollector.Replace(node.Target.LexicalInfo.SourceRangeWithLength(sourceLength),
                               GenericMethodSyntaxFor(methodName, type) + "()",
                               node.Target.LexicalInfo);
             return true;
