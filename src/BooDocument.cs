@@ -32,7 +32,7 @@ namespace BooUpdater
 		{
 			return ConvertPositionFormat
 				(1, 1, 0, 
-				(l, c, e, __) => line == l && column == c,
+				(l, c, _, __) => line == l && column == c,
 				(_, __, offset) => offset);
 		}
 
@@ -40,7 +40,7 @@ namespace BooUpdater
 		{
 			return ConvertPositionFormat
 				(1, 1, 0, 
-				 (c, __, currOffset, ___) => currOffset == offset,
+				 (_, __, currOffset, ___) => currOffset == offset,
 				 (line, column, _) => new SourceLocation(line, column));
 		}
 
@@ -51,7 +51,7 @@ namespace BooUpdater
 			bool found = false;
 			var location = ConvertPositionFormat
 				(start.Line, start.Column, GetOffset(start.Line, start.Column),
-				 (e, __, ___, candidate) => found = c == candidate,
+				 (_, __, ___, candidate) => found = c == candidate,
 				 (line, column, offset) => new LexicalInfo(start.FileName, line, column));
 			return found ? location : new SourceLocation(-1, -1);
 		}
@@ -60,11 +60,10 @@ namespace BooUpdater
 		{
 			int offset = GetOffset(start.Line, start.Column),
 				line = start.Line, column = start.Column;
-			char candidate;			
 			// Walks backwards one character at a time; at a line end or tab the column cannot be
 			// derived by decrementing, so line and column are recomputed from the start of the
 			// text.
-			while (offset >= 0 && (candidate = _text[offset]) != c)
+			while (offset >= 0 && _text[offset] != c)
 			{
 				offset--;
 				column--;
@@ -142,7 +141,7 @@ namespace BooUpdater
 			 Func<int, int, int, char, bool> check, 
 			 Func<int, int, int, T> returnFactory)
 		{
-			int _line = line, _column = column;
+			int startLine = line, startColumn = column;
 
 			while (offset < _text.Length)
 			{
@@ -166,7 +165,7 @@ namespace BooUpdater
 			}
 
 			// Reached only when no character satisfied the check, including an empty text.
-			return returnFactory(_line, _column, 0);
+			return returnFactory(startLine, startColumn, 0);
 		}
 
 
