@@ -53,10 +53,10 @@ namespace BooUpdater
             var ttr = Configuration.TypesToReplace.SingleOrDefault(c => c.Matches(other));
             if (ttr == null) return;
 
-            var type = (TokenSourceLocation) node[node];
+            var typeLocation = (TokenSourceLocation) node[node];
             
             UpdateCollector.Replace(
-                new SourceRange(type.Start.SourcePosition(), type.End.SourcePosition()),
+                new SourceRange(typeLocation.Start.SourcePosition(), typeLocation.End.SourcePosition()),
                 ttr.Target.TypeName.QualifyAsRequired(ttr.Target, Imports, Context.CompileUnit),
                  node.LexicalInfo);
         }
